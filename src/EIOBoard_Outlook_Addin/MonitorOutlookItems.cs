@@ -9,7 +9,6 @@ using HelperLibrary;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Threading;
-using GlobalLibrary;
 using EIOBoardLibrary;
 using EIOBoardLibrary.Sync;
 using AppointmentItem = Microsoft.Office.Interop.Outlook.AppointmentItem;
@@ -42,6 +41,20 @@ namespace EIOBoard_Outlook_Addin
         public MonitorOutlookItems(Outlook.OlDefaultFolders folder)
         {
             this.folder = folder;
+        }
+
+        public void Init()
+        {
+            Outlook.NameSpace ns = EIOBoardData.Actions.OutlookApplication.GetNamespace("MAPI");
+            mapiFolder = ns.GetDefaultFolder(folder);
+            olItems = mapiFolder.Items;
+            storeID = mapiFolder.StoreID;
+            delEntryID = ns.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderDeletedItems).EntryID;
+            olItems.ItemAdd += Items_ItemAdd;
+            olItems.ItemChange += Items_ItemChange;
+            olItems.ItemRemove += Items_ItemRemove;
+            Load();
+            IsInitialized = true;
         }
 
         ~MonitorOutlookItems()

@@ -2,27 +2,18 @@ using System;
 using System.Collections.Concurrent;
 using HelperLibrary;
 using DAEIOBoard.DataAccess;
-using DAEIOBoard.DataAccess.AutoSyncData;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 using EIOBoardLibrary;
 using AppointmentClass = Microsoft.Office.Interop.Outlook.AppointmentItem;
-using GlobalLibrary;
 using EIOBoardLibrary.Sync;
 using DAEIOBoard;
-using DAID;
-using GlobalLibrary.IDataAccess;
-using GlobalLibrary.IDataAccess.AutoSyncData;
 using static HelperLibrary.AdvMessageBox;
 using static EIOBoardLibrary.AdvMessageBoxExt;
-using static GlobalLibrary.NamedPipeIPC;
 using Microsoft.Office.Tools.Ribbon;
 using System.Resources;
 using System.Drawing;
-using static EIOBoardLibrary.Extensions;
-using static DAEIOBoard.Extensions;
-using HelperLibrary.Cryptography;
 
 namespace EIOBoard_Outlook_Addin
 {

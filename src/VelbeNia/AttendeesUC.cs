@@ -20,10 +20,10 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.IO;
-using DAEvtaRio;
+using DAEIOBoard;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
-using EvtaRioLibrary;
+using EIOBoardLibrary;
 using VelbeNia.Properties;
 using Newtonsoft.Json;
 using Outlook = Microsoft.Office.Interop.Outlook;  
@@ -195,7 +195,7 @@ namespace VelbeNia
         {
             get
             {
-                return EvtaRioData.GetUserName();
+                return EIOBoardData.GetUserName();
             }
         }
         /// <summary>
@@ -205,7 +205,7 @@ namespace VelbeNia
         {
             get
             {
-                return EvtaRioData.GetPassword();
+                return EIOBoardData.GetPassword();
             }
         }
         /// <summary>
@@ -219,7 +219,7 @@ namespace VelbeNia
                 // is read again on the next get.
                 if (string.IsNullOrEmpty(apiPublicID))
                 {
-                    apiPublicID = EvtaRioData.GetAPIPublicID();
+                    apiPublicID = EIOBoardData.GetAPIPublicID();
                 }
                 if (string.IsNullOrEmpty(apiPublicID))
                 {
@@ -243,7 +243,7 @@ namespace VelbeNia
         {
             get
             {
-                return EvtaRioData.DASettings?.WebAddress;
+                return EIOBoardData.DASettings?.WebAddress;
             }
         }
         /// <summary>
@@ -255,7 +255,7 @@ namespace VelbeNia
             {
                 // Reads the setting afresh on every get and keeps it in the url field; a null or
                 // empty address falls through to about:blank.
-                url = EvtaRioData.DASettings?.WebAddress;
+                url = EIOBoardData.DASettings?.WebAddress;
                 if (!string.IsNullOrEmpty(url))
                 {
                     // A trailing slash is added so the relative app path is appended as a child

@@ -30,6 +30,40 @@ namespace VelbeNia
             UpdateRequired,
             Duplicate
         }
+        public EBRibbon()
+            : base(Globals.Factory.GetRibbonFactory())
+        {
+            InitializeComponent();
+        }
+
+        private System.ComponentModel.IContainer components = null;
+        private Inspector inspector;
+        private AppointmentItem currentItem;
+        private InspectorWrapper inspectorWrapper;
+        private Microsoft.Office.Tools.CustomTaskPane attendeesTaskPane;
+        private AttendeesUC attendeesUC;
+        private bool showAttendeesTaskPane;
+        private List<string> attendeesList = new List<string>();
+        private string requiredAttendeesList = string.Empty;
+        private string optionalAttendeesList = string.Empty;
+        private string EntryID;
+        private bool IsSync;
+        private bool IsAutoReturn;
+        private bool IsPreregGuests;
+        private int Status;
+        private int ReturnStatus;
+        private bool isLoaded;
+        private bool isSubscribed;
+        private bool SubmitEvent;
+        private bool CancelEvent;
+        private bool isExistingAppointment;
+        private BDStatus[] statusList;
+        private RadioRibbonItemsCollection RadioRibbonCollectionStatus = new RadioRibbonItemsCollection();
+        private RadioRibbonItemsCollection RadioRibbonCollectionAutoRetStatus = new RadioRibbonItemsCollection();
+        private ArrayList<RibbonDropDownItem> RibbonItemsStatus = new ArrayList<RibbonDropDownItem>();
+        private ArrayList<RibbonDropDownItem> RibbonItemsAutoRetStatus = new ArrayList<RibbonDropDownItem>();
+        private BackgroundWorker bwLoader = new BackgroundWorker();
+
         private bool CanPreRegGuests => ThisAddIn.PregRegGuestsAllowed && IsPreregGuests;
 
         private bool ShowAttendeesTaskPane
@@ -747,6 +781,46 @@ namespace VelbeNia
             {
                 AdvMessageBox.Show("Something went wrong while preregistering visitor(s)!", "Batch Preregistration", AdvMessageBoxIcon.Warning);
             }
+        }
+
+        private void EBRibbon_Load(object sender, RibbonUIEventArgs e)
+        {
+            inspector = Context as Inspector;
+            currentItem = inspector?.CurrentItem as AppointmentItem;
+            if (currentItem != null)
+            {
+                currentItem.Write += currentItem_Write;
+                currentItem.BeforeDelete += currentItem_BeforeDelete;
+                currentItem.Read += currentItem_Read;
+                currentItem.PropertyChange += currentItem_PropertyChange;
+            }
+            Globals.ThisAddIn.Application.ItemSend += currentItem_Send;
+            if (InspectorWrapper != null)
+            {
+                InspectorWrapper.AttendeesUCAdded += InspectorWrapper_AttendeesUCAdded;
+            }
+            grpEIOBoard.Label = "EIOBoard (Loading...)";
+            bwLoader.DoWork += bwLoader_DoWork;
+            bwLoader.RunWorkerCompleted += bwLoader_RunWorkerCompleted;
+            bwLoader.RunWorkerAsync();
+        }
+
+        private void EBRibbon_Close(object sender, EventArgs e)
+        {
+            SaveEBRibbonData(true);
+            if (currentItem != null)
+            {
+                currentItem.Write -= currentItem_Write;
+                currentItem.BeforeDelete -= currentItem_BeforeDelete;
+                currentItem.Read -= currentItem_Read;
+                currentItem.PropertyChange -= currentItem_PropertyChange;
+            }
+            Globals.ThisAddIn.Application.ItemSend -= currentItem_Send;
+            if (InspectorWrapper != null)
+            {
+                InspectorWrapper.AttendeesUCAdded -= InspectorWrapper_AttendeesUCAdded;
+            }
+            SubscribeWebViewEvent(false);
         }
 
         private void currentItem_Read()

@@ -13,6 +13,12 @@ namespace VelbeNia
     {
         
         private static Microsoft.Office.Tools.Outlook.Factory _factory;
+
+        private static ThisAddIn _ThisAddIn;
+
+        private static ThisRibbonCollection _ThisRibbonCollection;
+
+        private static ThisFormRegionCollection _ThisFormRegionCollection;
         
         private Globals()
         {

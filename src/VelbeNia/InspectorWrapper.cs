@@ -5,7 +5,7 @@
  * WebView2 environment creation.
  */
 using Outlook = Microsoft.Office.Interop.Outlook;
-using EvtaRioLibrary;
+using EIOBoardLibrary;
 using Microsoft.Office.Tools;
 
 namespace VelbeNia
@@ -71,6 +71,30 @@ namespace VelbeNia
             // This is the first read of the property, so the control is created here in the
             // constructor, before any navigation can complete.
             AttendeesUC.WebviewNavigated += AttendeesUC_WebviewNavigated;
+            ((Outlook.InspectorEvents_10_Event)inspector).Close += Inspector_Close;
+        }
+
+        /// <summary>
+        /// Puts the attendees control on the inspector once its page has loaded
+        /// </summary>
+        private void AttendeesUC_WebviewNavigated()
+        {
+            taskPane = Globals.ThisAddIn.CustomTaskPanes.Add(AttendeesUC, "Attendees", inspector);
+            AttendeesUCAdded?.Invoke();
+        }
+
+        /// <summary>
+        /// Removes the task pane and this wrapper when the inspector closes
+        /// </summary>
+        private void Inspector_Close()
+        {
+            ((Outlook.InspectorEvents_10_Event)inspector).Close -= Inspector_Close;
+            if (taskPane != null)
+            {
+                Globals.ThisAddIn.CustomTaskPanes.Remove(taskPane);
+                taskPane = null;
+            }
+            Globals.ThisAddIn.InspectorWrappers.Remove(inspector);
         }
         #endregion
     }

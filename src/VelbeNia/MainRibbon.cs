@@ -6,14 +6,12 @@ using DAEIOBoard.DataAccess;
 using EIOBoard_Outlook_Addin;
 using EIOBoardLibrary;
 using EIOBoardLibrary.Sync;
-using GlobalLibrary;
 using HelperLibrary;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools;
 using Microsoft.Office.Tools.Ribbon;
 using Microsoft.Win32;
-using stdole;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -986,6 +984,21 @@ namespace VelbeNia
         #endregion
 
         #region Constructor & Other Constructor Methods
+
+        public MainRibbon()
+            : base(Globals.Factory.GetRibbonFactory())
+        {
+            InitializeComponent();
+            InitializeMyComponent();
+        }
+
+        internal RibbonTab tabEIOBoard;
+        internal RibbonGroup groupEIOBoard;
+        internal RibbonMenu menuMore;
+        private System.ComponentModel.IContainer components = null;
+        private bool validOutlookInstance = false;
+        private static int outlookInstanceCount = 0;
+        public MonitorOutlookItems<AppointmentItem> AppointmentMonitor;
 
         internal void InitializeMyComponent()
         {

@@ -7,7 +7,6 @@ using System.Security.Permissions;
 using System.Windows.Forms;
 using EIOBoardLibrary;
 using EIOBoardLibrary.Forms;
-using GlobalLibrary;
 using HelperLibrary;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
@@ -189,6 +188,24 @@ namespace VelbeNia
                     }
                 }
             }
+        }
+
+        internal Explorer MainExplorer;
+        private bool webviewErrorMsgDisplayed = false;
+        private int visibleCount = 0;
+
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            MainExplorer = Application.ActiveExplorer();
+            Application.Inspectors.NewInspector += Inspectors_NewInspector;
+            Application.Explorers.NewExplorer += Explorers_NewExplorer;
+            ((ApplicationEvents_11_Event)Application).Quit += ThisAddIn_Close;
+            Init();
+        }
+
+        private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
+        {
+            ThisAddIn_Close();
         }
 
         private void Explorers_NewExplorer(Explorer Explorer)

@@ -14,6 +14,7 @@ using Microsoft.Office.Tools;
 using Microsoft.Office.Tools.Outlook;
 using Microsoft.Office.Tools.Ribbon;
 using VelbeNia;
+using Application = Microsoft.Office.Interop.Outlook.Application;
 
 namespace OutlookHost
 {
@@ -105,6 +106,11 @@ namespace OutlookHost
                 OpenRibbon((RibbonBase)Activator.CreateInstance(type), inspector);
         }
 
+        private CustomTaskPaneCollection TaskPanes
+        {
+            get { return ribbons[explorer].OfType<MainRibbon>().First().CustomTaskPanes; }
+        }
+
         private Inspector Inspector
         {
             get { return application.ActiveInspector(); }
@@ -179,7 +185,7 @@ namespace OutlookHost
                         return string.Join(Environment.NewLine, Calendar().Select(a => string.Format(CultureInfo.InvariantCulture,
                             "{0} | {1:yyyy-MM-dd HH:mm} | {2:yyyy-MM-dd HH:mm} | {3}{4}", a.Subject, a.Start, a.End, a.EntryID, a.IsRecurring ? " | recurring" : "")));
                     case "panes":
-                        return string.Join(Environment.NewLine, addIn.CustomTaskPanes.Select(p => string.Format("{0} | visible={1} | dock={2} | {3}x{4} | {5}",
+                        return string.Join(Environment.NewLine, TaskPanes.Select(p => string.Format("{0} | visible={1} | dock={2} | {3}x{4} | {5}",
                             p.Title, p.Visible, p.DockPosition, p.Width, p.Height, p.Window is Inspector ? "inspector" : "explorer")));
                     case "pane":
                         return Pane(rest);
@@ -237,7 +243,7 @@ namespace OutlookHost
 
         private string Pane(string rest)
         {
-            foreach (CustomTaskPane pane in addIn.CustomTaskPanes)
+            foreach (CustomTaskPane pane in TaskPanes)
             {
                 if (!rest.StartsWith(pane.Title + " "))
                     continue;

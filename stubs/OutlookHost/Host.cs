@@ -38,6 +38,14 @@ namespace OutlookHost
         }
 
         /// <summary>
+        /// The open ribbons of each window (the explorer, the inspectors).
+        /// </summary>
+        public IDictionary<object, List<RibbonBase>> Ribbons
+        {
+            get { return ribbons; }
+        }
+
+        /// <summary>
         /// Starts Outlook and the add-in on the calling thread, which then runs the message loop.
         /// </summary>
         public static Host Start()
@@ -309,8 +317,8 @@ namespace OutlookHost
             StringBuilder text = new StringBuilder();
             foreach (RibbonControl control in AllControls())
             {
-                int depth = 0;
-                for (object parent = control.Parent; parent is RibbonControl; parent = ((RibbonControl)parent).Parent)
+                int depth = control is RibbonTab ? 0 : control is RibbonGroup ? 1 : 2;
+                for (object parent = control.Parent; parent is RibbonMenu; parent = ((RibbonControl)parent).Parent)
                     depth++;
                 text.Append(new string(' ', depth * 2)).Append(control.GetType().Name.Replace("Ribbon", "").ToLowerInvariant())
                     .Append(" \"").Append(control.Label).Append('"');

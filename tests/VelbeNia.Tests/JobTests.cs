@@ -157,6 +157,9 @@ namespace VelbeNia.Tests
             Assert.True(WaitFor(() => page("window.angularSubmit({\"calendarEventId\":")));
             Assert.Equal("dave@example.com", Sql("SELECT optionalattendees FROM calendarevents WHERE globalappointmentid = ?", globalID));
 
+            f.Send("message {\"type\":\"submit\",\"success\":false}");
+            Assert.True(WaitFor(() => f.Dialogs.Contains("Batch Preregistration")), string.Join(",", f.Dialogs));
+            Assert.Same(inspector, ActiveInspector);
             Assert.Equal("ok", f.Send("message {\"type\":\"submit\",\"success\":true}"));
             Assert.True(WaitFor(() => ActiveInspector == null));
             Assert.False(f.Host.AddIn.InspectorWrappers.ContainsKey(inspector));

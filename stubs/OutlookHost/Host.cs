@@ -187,7 +187,7 @@ namespace OutlookHost
                         inspector?.Close(OlInspectorClose.olDiscard);
                         return "ok";
                     case "close":
-                        Inspector.Close(OlInspectorClose.olDiscard);
+                        CurrentItem.Close(OlInspectorClose.olDiscard);
                         return "ok";
                     case "items":
                         return string.Join(Environment.NewLine, Calendar().Select(a => string.Format(CultureInfo.InvariantCulture,
@@ -275,7 +275,7 @@ namespace OutlookHost
                 Inspector.Close(OlInspectorClose.olDiscard);
             CloseRibbons(explorer);
             addIn.HostShutdown();
-            System.Windows.Forms.Application.ExitThread();
+            System.Windows.Forms.Application.Exit();
         }
 
         /// <summary>

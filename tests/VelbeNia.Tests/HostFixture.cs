@@ -27,6 +27,7 @@ namespace VelbeNia.Tests
             ?? "Driver={PostgreSQL Unicode};Server=localhost;Port=5432;Database=eioboard;Uid=eioboard;Pwd=eioboard;";
         public readonly string UserName = Guid.NewGuid().ToString("N");
         public readonly List<string> Dialogs = new List<string>();
+        public readonly List<string> CalendarEvents = new List<string>();
         public Host Host;
         private readonly Thread thread;
         private SynchronizationContext context;
@@ -128,6 +129,8 @@ namespace VelbeNia.Tests
             int contact = ContactSys;
             Sql("DELETE FROM futurestatuses WHERE contactsys = ?", contact);
             Sql("DELETE FROM contacts WHERE contactsys = ?", contact);
+            foreach (string globalID in CalendarEvents)
+                Sql("DELETE FROM calendarevents WHERE globalappointmentid = ?", globalID);
         }
     }
 

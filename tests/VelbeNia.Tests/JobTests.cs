@@ -40,7 +40,9 @@ namespace VelbeNia.Tests
 
         private string GlobalID()
         {
-            return f.Ui(() => ((AppointmentItem)f.Host.Application.ActiveInspector().CurrentItem).GlobalAppointmentID);
+            string globalID = f.Ui(() => ((AppointmentItem)f.Host.Application.ActiveInspector().CurrentItem).GlobalAppointmentID);
+            f.CalendarEvents.Add(globalID);
+            return globalID;
         }
 
         /// <summary>The texts of a list of the board, row by row.</summary>

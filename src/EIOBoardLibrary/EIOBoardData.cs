@@ -109,7 +109,11 @@ namespace EIOBoardLibrary
             NotifyIconForm.CloseForm();
             if (powerModeSubscribed)
                 SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
-            Trace.Flush();
+            if (logListener != null)
+            {
+                Trace.Listeners.Remove(logListener);
+                logListener.Close();
+            }
         }
 
         public static void ClearFiltersBoardUC()

@@ -115,7 +115,7 @@ namespace EIOBoardLibrary
             {
                 try
                 {
-                    if (EIOBoardData.IsLoggedIn() && EIOBoardData.Actions.AddinReady() != 0)
+                    if (EIOBoardData.IsLoggedIn() && (!firstPass || EIOBoardData.Actions.AddinReady() != 0))
                     {
                         if (firstPass)
                         {

@@ -28,6 +28,7 @@ namespace OutlookHost
             }) { IsBackground = true };
             reader.Start();
             Application.Run();
+            Trace.Listeners.Clear();
         }
     }
 }

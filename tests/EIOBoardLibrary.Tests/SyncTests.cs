@@ -46,7 +46,7 @@ namespace EIOBoardLibrary.Tests
             using (OdbcConnection con = new OdbcConnection(ConnectionString))
             using (OdbcCommand cmd = new OdbcCommand(sql, con))
             {
-                foreach (char c in sql.Where(c => c == '?'))
+                for (int i = sql.Count(ch => ch == '?'); i > 0; i--)
                     cmd.Parameters.Add(new OdbcParameter { Value = value });
                 con.Open();
                 cmd.ExecuteNonQuery();

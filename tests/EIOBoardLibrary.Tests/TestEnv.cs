@@ -22,10 +22,19 @@ namespace EIOBoardLibrary.Tests
             ?? "Driver={PostgreSQL Unicode};Server=localhost;Port=5432;Database=eioboard;Uid=eioboard;Pwd=eioboard;";
         public static readonly TestAddin Addin;
         private static Control invoker;
+        private static readonly System.Collections.Generic.List<string> contacts = new System.Collections.Generic.List<string>();
 
         static TestEnv()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigDir);
+            AppDomain.CurrentDomain.DomainUnload += delegate
+            {
+                foreach (string userName in contacts)
+                {
+                    Sql("DELETE FROM futurestatuses WHERE contactsys IN (SELECT contactsys FROM contacts WHERE username = ?)", userName);
+                    Sql("DELETE FROM contacts WHERE username = ?", userName);
+                }
+            };
             // The UI thread must not touch TestEnv's static fields while this constructor runs.
             ManualResetEventSlim ready = new ManualResetEventSlim();
             Control control = null;
@@ -79,6 +88,7 @@ namespace EIOBoardLibrary.Tests
         public static string CreateContact(string name)
         {
             string userName = Guid.NewGuid().ToString("N");
+            contacts.Add(userName);
             Sql("INSERT INTO contacts (username, password, name, statussys) VALUES (?, 'pw', ?, (SELECT statussys FROM statuses WHERE isin LIMIT 1))", userName, name);
             return userName;
         }

@@ -145,11 +145,7 @@ namespace EIOBoardLibrary
             Trace.WriteLine(string.Format("[EIOBoardData]: Status set to {0}", statusSys));
             if (autoDetectStatusFields)
                 statusSys = DABoard.GetStatus();
-            ManagerThread.StatusInfo.StatusSys = statusSys;
-            Actions.ValidateDropDownStatus(statusSys);
-            Actions.RefreshToolBar(sender, EventArgs.Empty);
-            NotifyIconForm.RefreshText();
-            ManagerThread.AddItemChanged(ThreadManagerItemChanged.Board);
+            ManagerThread.ShowStatus(sender, statusSys);
         }
 
         /// <summary>

@@ -99,12 +99,21 @@ namespace EIOBoardLibrary
             StatusInfo.StatusSys = statusSys;
             EnqueueEventUsingTimer(delegate
             {
-                if (EIOBoardData.IsClosing)
-                    return;
-                EIOBoardData.Actions.ValidateDropDownStatus(statusSys);
-                EIOBoardData.Actions.RefreshToolBar(this, EventArgs.Empty);
-                NotifyIconForm.RefreshText();
+                if (!EIOBoardData.IsClosing)
+                    ShowStatus(this, statusSys);
             }, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// On the UI thread: sets the status and refreshes the status menu, the toolbar (sender
+        /// passed on), the tray icon and the board.
+        /// </summary>
+        internal void ShowStatus(object sender, int statusSys)
+        {
+            StatusInfo.StatusSys = statusSys;
+            EIOBoardData.Actions.ValidateDropDownStatus(statusSys);
+            EIOBoardData.Actions.RefreshToolBar(sender, EventArgs.Empty);
+            NotifyIconForm.RefreshText();
             AddItemChanged(ThreadManagerItemChanged.Board);
         }
 

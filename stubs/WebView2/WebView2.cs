@@ -1,9 +1,7 @@
 // Stand-in for the WebView2 WinForms control (Microsoft.Web.WebView2.WinForms), which needs the Edge
 // runtime that does not run here. It loads nothing: navigating only raises NavigationCompleted.
-// Its events come on the control's thread after the call that caused them returns; until the
-// control's handle exists they wait, as the real control waits for its window.
+// Its events come on the control's thread after the call that caused them returns.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Web.WebView2.Core;
@@ -12,7 +10,6 @@ namespace Microsoft.Web.WebView2.WinForms
 {
     public class WebView2 : Control
     {
-        private readonly List<Action> pending = new List<Action>();
         private Uri source;
 
         /// <summary>
@@ -73,28 +70,7 @@ namespace Microsoft.Web.WebView2.WinForms
         /// </summary>
         internal void Post(Action action)
         {
-            lock (pending)
-            {
-                if (!IsHandleCreated)
-                {
-                    pending.Add(action);
-                    return;
-                }
-            }
             BeginInvoke(action);
-        }
-
-        protected override void OnHandleCreated(EventArgs e)
-        {
-            base.OnHandleCreated(e);
-            lock (pending)
-            {
-                foreach (Action action in pending)
-                {
-                    BeginInvoke(action);
-                }
-                pending.Clear();
-            }
         }
     }
 }

@@ -38,9 +38,14 @@ namespace VelbeNia.Tests
             return ribbon;
         }
 
+        private AppointmentItem CurrentItem
+        {
+            get { return f.Ui(() => (AppointmentItem)f.Host.Application.ActiveInspector().CurrentItem); }
+        }
+
         private string GlobalID()
         {
-            string globalID = f.Ui(() => ((AppointmentItem)f.Host.Application.ActiveInspector().CurrentItem).GlobalAppointmentID);
+            string globalID = CurrentItem.GlobalAppointmentID;
             f.CalendarEvents.Add(globalID);
             return globalID;
         }
@@ -81,7 +86,7 @@ namespace VelbeNia.Tests
             Assert.True(WaitFor(() => BoardList("lvBoard").Contains("Test User")));
             f.Send("pane EIOBoard dock Left");
             f.Send("pane EIOBoard size 420 600");
-            Assert.Equal(MsoCTPDockPositionLeft, EIOBoardData.DASettings.BoardDockPosition);
+            Assert.Equal(Microsoft.Office.Core.MsoCTPDockPosition.msoCTPDockPositionLeft, EIOBoardData.DASettings.BoardDockPosition);
             f.Send("click Show Board");
             Assert.Contains("visible=False", f.Send("panes"));
             Assert.Equal(420, EIOBoardData.DASettings.PaneWidth);
@@ -89,8 +94,6 @@ namespace VelbeNia.Tests
             Assert.StartsWith("EIOBoard | visible=True | dock=msoCTPDockPositionLeft | 420x", f.Send("panes"));
             f.Send("click Show Board");
         }
-
-        private const Microsoft.Office.Core.MsoCTPDockPosition MsoCTPDockPositionLeft = Microsoft.Office.Core.MsoCTPDockPosition.msoCTPDockPositionLeft;
 
         [Fact]
         public void Job4_SavingAnAppointmentWritesTheFutureStatus()
@@ -100,7 +103,7 @@ namespace VelbeNia.Tests
             Assert.Equal("ok", f.Send("click Set My Status"));
             Assert.Equal("ok", f.Send("select Status At Lunch"));
             f.Send("save");
-            string entryID = f.Ui(() => ((AppointmentItem)f.Host.Application.ActiveInspector().CurrentItem).EntryID);
+            string entryID = CurrentItem.EntryID;
             f.Send("close");
             Assert.True(WaitFor(() => Convert.ToInt32(Sql("SELECT statussys FROM futurestatuses WHERE contactsys = ? AND externalid = ?", f.ContactSys, entryID) ?? 0) == StatusSys("Lunch")));
             Assert.True(WaitFor(() => BoardList("lvFutureStatuses").Contains("Lunch")));

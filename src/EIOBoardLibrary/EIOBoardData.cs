@@ -141,11 +141,14 @@ namespace EIOBoardLibrary
             if (!force && statusSys == DABoard.GetStatus())
                 return;
 
-            DABoard.SetStatus(statusSys);
-            Trace.WriteLine(string.Format("[EIOBoardData]: Status set to {0}", statusSys));
-            if (autoDetectStatusFields)
-                statusSys = DABoard.GetStatus();
-            ManagerThread.ShowStatus(sender, statusSys);
+            lock (ManagerThread.StatusInfo)
+            {
+                DABoard.SetStatus(statusSys);
+                Trace.WriteLine(string.Format("[EIOBoardData]: Status set to {0}", statusSys));
+                if (autoDetectStatusFields)
+                    statusSys = DABoard.GetStatus();
+                ManagerThread.ShowStatus(sender, statusSys);
+            }
         }
 
         /// <summary>

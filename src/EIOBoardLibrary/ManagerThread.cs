@@ -100,7 +100,7 @@ namespace EIOBoardLibrary
             EnqueueEventUsingTimer(delegate
             {
                 if (!EIOBoardData.IsClosing)
-                    ShowStatus(this, statusSys);
+                    ShowStatus(this, StatusInfo.StatusSys);
             }, EventArgs.Empty);
         }
 
@@ -131,9 +131,13 @@ namespace EIOBoardLibrary
                             firstPass = false;
                             EnqueueEventUsingTimer(EIOBoardData.Actions.RefreshToolBar, EventArgs.Empty);
                         }
-                        int statusSys = EIOBoardData.DABoard.GetStatus();
-                        if (statusSys != StatusInfo.StatusSys)
-                            OnStatusChanged(statusSys);
+                        // Under the lock SetStatusOrShowForm takes, so a status read before its change is not shown after it.
+                        lock (StatusInfo)
+                        {
+                            int statusSys = EIOBoardData.DABoard.GetStatus();
+                            if (statusSys != StatusInfo.StatusSys)
+                                OnStatusChanged(statusSys);
+                        }
                         RefreshBoard();
                     }
                 }

@@ -38,16 +38,27 @@ namespace EIOBoardLibrary.Tests
             // The UI thread must not touch TestEnv's static fields while this constructor runs.
             ManualResetEventSlim ready = new ManualResetEventSlim();
             Control control = null;
+            Exception startError = null;
             Thread thread = new Thread(() =>
             {
-                control = new Control();
-                IntPtr handle = control.Handle;
+                try
+                {
+                    control = new Control();
+                    IntPtr handle = control.Handle;
+                }
+                catch (Exception ex)
+                {
+                    startError = ex;
+                }
                 ready.Set();
-                Application.Run();
+                if (startError == null)
+                    Application.Run();
             }) { IsBackground = true, Name = "UI" };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();
+            if (startError != null)
+                throw new InvalidOperationException("The UI thread did not start", startError);
             invoker = control;
             Addin = Ui(() => new TestAddin());
         }

@@ -31,6 +31,7 @@ namespace VelbeNia.Tests
         public Host Host;
         private readonly Thread thread;
         private SynchronizationContext context;
+        private bool quitSent;
 
         public HostFixture()
         {
@@ -38,9 +39,19 @@ namespace VelbeNia.Tests
             Sql("INSERT INTO contacts (username, password, name, statussys) VALUES (?, 'pw', 'Test User', ?)", UserName, StatusSys("In"));
             new DASettings(DASettings.DefaultFileName) { UserName = UserName, Password = "pw" };
             ManualResetEventSlim started = new ManualResetEventSlim();
+            Exception startError = null;
             thread = new Thread(() =>
             {
-                Host = Host.Start();
+                try
+                {
+                    Host = Host.Start();
+                }
+                catch (Exception ex)
+                {
+                    startError = ex;
+                    started.Set();
+                    return;
+                }
                 context = SynchronizationContext.Current;
                 System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
                 closer.Tick += delegate
@@ -56,13 +67,17 @@ namespace VelbeNia.Tests
                 started.Set();
                 Application.Run();
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             started.Wait();
+            if (startError != null)
+                throw new InvalidOperationException("Host.Start failed", startError);
         }
 
         public string Send(string command)
         {
+            quitSent |= command == "quit";
             return Host.Send(command);
         }
 
@@ -123,7 +138,8 @@ namespace VelbeNia.Tests
 
         public void Dispose()
         {
-            if (thread.IsAlive)
+            // After a quit the UI thread may still be leaving its loop, where a Send would wait forever.
+            if (!quitSent)
                 Send("quit");
             thread.Join(10000);
             int contact = ContactSys;

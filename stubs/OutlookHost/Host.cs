@@ -145,6 +145,8 @@ namespace OutlookHost
                     case "ribbon":
                         return DescribeRibbons();
                     case "click":
+                        if (rest.StartsWith("togglebutton "))
+                            return RibbonHost.Click(FindToggleButton(rest.Substring("togglebutton ".Length).Trim())) ? "ok" : "not clickable";
                         return RibbonHost.Click(FindControl<RibbonControl>(rest)) ? "ok" : "not clickable";
                     case "select":
                         RibbonDropDown dropDown = AllControls().OfType<RibbonDropDown>().FirstOrDefault(d => d.Visible && rest.StartsWith(d.Label.Trim() + " "));
@@ -309,6 +311,18 @@ namespace OutlookHost
             T control = found.FirstOrDefault(c => !(c is RibbonToggleButton)) ?? found.FirstOrDefault();
             if (control == null)
                 throw new InvalidOperationException("no visible control labelled " + label);
+            return control;
+        }
+
+        /// <summary>
+        /// The visible toggle button with that label, the toolbar's before the More menu's.
+        /// </summary>
+        private RibbonToggleButton FindToggleButton(string label)
+        {
+            RibbonToggleButton control = AllControls().OfType<RibbonToggleButton>()
+                .Where(c => c.Visible && (c.Label ?? string.Empty).Trim() == label).OrderBy(c => c.Parent is RibbonMenu).FirstOrDefault();
+            if (control == null)
+                throw new InvalidOperationException("no visible toggle button labelled " + label);
             return control;
         }
 

@@ -79,6 +79,16 @@ namespace VelbeNia.Tests
         }
 
         [Fact]
+        public void Job2b_MyStatusSwitchesBetweenInAndOut()
+        {
+            Assert.Equal("ok", f.Send("click togglebutton Lunch"));
+            Assert.True(WaitFor(() => f.Send("ribbon").Contains("togglebutton \"In\" image")));
+            Assert.Equal("ok", f.Send("click togglebutton In"));
+            Assert.True(WaitFor(() => Convert.ToInt32(Sql("SELECT statussys FROM contacts WHERE username = ?", f.UserName)) == StatusSys("Out")));
+            Assert.True(WaitFor(() => f.Send("ribbon").Contains("togglebutton \"Out\" image")));
+        }
+
+        [Fact]
         public void Job3_ShowBoardOpensAndHidesThePaneWhereTheSettingsSay()
         {
             Assert.Equal("ok", f.Send("click Show Board"));

@@ -301,13 +301,18 @@ namespace OutlookHost
                         yield return c;
         }
 
+        private IEnumerable<T> VisibleControls<T>(string label) where T : RibbonControl
+        {
+            return AllControls().OfType<T>().Where(c => c.Visible && (c.Label ?? string.Empty).Trim() == label);
+        }
+
         /// <summary>
         /// The first visible control with that label; a menu's button comes before a toggle button
         /// of the same label (the status menu's "In" before the My Status button showing "In").
         /// </summary>
         private T FindControl<T>(string label) where T : RibbonControl
         {
-            List<T> found = AllControls().OfType<T>().Where(c => c.Visible && (c.Label ?? string.Empty).Trim() == label).ToList();
+            List<T> found = VisibleControls<T>(label).ToList();
             T control = found.FirstOrDefault(c => !(c is RibbonToggleButton)) ?? found.FirstOrDefault();
             if (control == null)
                 throw new InvalidOperationException("no visible control labelled " + label);
@@ -319,8 +324,7 @@ namespace OutlookHost
         /// </summary>
         private RibbonToggleButton FindToggleButton(string label)
         {
-            RibbonToggleButton control = AllControls().OfType<RibbonToggleButton>()
-                .Where(c => c.Visible && (c.Label ?? string.Empty).Trim() == label).OrderBy(c => c.Parent is RibbonMenu).FirstOrDefault();
+            RibbonToggleButton control = VisibleControls<RibbonToggleButton>(label).OrderBy(c => c.Parent is RibbonMenu).FirstOrDefault();
             if (control == null)
                 throw new InvalidOperationException("no visible toggle button labelled " + label);
             return control;

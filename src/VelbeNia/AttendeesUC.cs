@@ -369,19 +369,16 @@ namespace VelbeNia
                 string userDataFolder = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                     @"WindowsFormsWebView2");
-                // Environment creation isn't awaited here; its task state is checked inside the
-                // invoked delegate below.
+                // Environment creation finishes later, so the delegate below runs on this thread
+                // once it has, and reports a failure itself as InitializeAttendeesRegion would.
                 var task = CoreWebView2Environment.CreateAsync(null, userDataFolder, null);
 
-                WebView.Invoke(new MethodInvoker(() =>
+                task.ContinueWith(t =>
                 {
-                    if (task.IsCompleted)
+                    if (task.Status == TaskStatus.RanToCompletion)
                     {
                         try
                         {
-                            // task.Result rethrows a creation failure wrapped in an
-                            // AggregateException, which Invoke carries back to the caller and on
-                            // to the catch in InitializeAttendeesRegion.
                             _environment = task.Result;
                             // WebView_CoreWebView2Ready continues from this stored task before it
                             // sets Source.
@@ -389,14 +386,14 @@ namespace VelbeNia
                         }
                         catch (Exception ex)
                         {
-                            throw ex;
+                            AdvMessageBox.Show(ex, "Unable to create environment for Webview2", AdvMessageBoxIcon.Warning);
                         }
                     }
                     else if (task.IsFaulted)
                     {
-                        throw task.Exception;
+                        AdvMessageBox.Show(task.Exception, "Unable to create environment for Webview2", AdvMessageBoxIcon.Warning);
                     }
-                }));
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (Exception ex)
             {
@@ -558,9 +555,9 @@ namespace VelbeNia
                 // The finally block still releases both COM objects after this return.
                 return attArr;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                System.Diagnostics.Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
             }
             finally
             {
@@ -596,7 +593,7 @@ namespace VelbeNia
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
                     // Unboxing a DBNull column value throws InvalidCastException here.
-                    // GetAttendees' catch then swallows it and still returns the invitee array it
+                    // GetAttendees' catch then traces it and still returns the invitee array it
                     // built before the lookup.
                     CalendarEventSys = (int?)dr["CalendarEventSys"];
                     calStrFound = true;

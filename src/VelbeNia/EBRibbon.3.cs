@@ -113,7 +113,7 @@ namespace VelbeNia
                         Globals.Ribbons.MainRibbon.EntryPoint.SetEBRibbonData(EntryID, entryPointRecurrenceState, entryPointStartTime, false, IsAutoReturn, Status, ReturnStatus, IsPreregGuests);
                     }
 
-                    if (isLoaded && !isClosing)
+                    if (isLoaded && !isClosing && currentItem != null)
                     {
                         currentItem.BillingInformation = currentItem.BillingInformation;
                     }
@@ -163,11 +163,18 @@ namespace VelbeNia
             }
         }
 
-        private void CallSubmitAsync()
+        private async void CallSubmitAsync()
         {
             OpenAttendeesTaskPane(false);
             SubscribeWebViewEvent(true);
-            SaveAppointmentAsync().ConfigureAwait(true);
+            try
+            {
+                await SaveAppointmentAsync();
+            }
+            catch (Exception ex)
+            {
+                AdvMessageBox.Show(ex, "Batch Preregistration");
+            }
         }
 
         private AngularSubmitAction CanCallSubmitAsync()
@@ -267,6 +274,7 @@ namespace VelbeNia
             catch (Exception ex)
             {
                 Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
+                eventInfo = null;
             }
 
             return eventInfo;
@@ -377,6 +385,7 @@ namespace VelbeNia
             catch (Exception ex)
             {
                 Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
+                throw;
             }
 
             return ((eventSys.HasValue) && (eventSys > 0)) ? eventSys : null;
@@ -440,6 +449,7 @@ namespace VelbeNia
             catch (Exception ex)
             {
                 Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
+                AdvMessageBox.Show(ex, "Batch Preregistration");
             }
         }
         #endregion
@@ -642,8 +652,9 @@ namespace VelbeNia
             {
                 OpenAttendeesTaskPane();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AdvMessageBox.Show(ex, "EIOBoard Error");
             }
         }
 
@@ -658,11 +669,12 @@ namespace VelbeNia
 
         void WebView_WebMessageReceived(object sender, CoreWebView2WebMessageReceivedEventArgs e)
         {
-            bool isErrorDetected = true;
+            bool isErrorDetected = false;
             dynamic result = JsonConvert.DeserializeObject<object>(e.WebMessageAsJson);
 
-            if (result.type?.Value?.Equals("submit"))
+            if (result.type?.Value?.Equals("submit") == true)
             {
+                isErrorDetected = true;
                 if (result.success?.Value == true)
                 {
                     isErrorDetected = false;

@@ -337,7 +337,7 @@ namespace VelbeNia
                     {
                         Globals.Ribbons.MainRibbon.EntryPoint.SetEBRibbonData(EntryID, occurrence, start, false, IsAutoReturn, Status, ReturnStatus);
                     }
-                    if (isLoaded && !isClosing)
+                    if (isLoaded && !isClosing && currentItem != null)
                     {
                         currentItem.BillingInformation = currentItem.BillingInformation;
                     }

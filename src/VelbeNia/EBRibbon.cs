@@ -181,7 +181,7 @@ namespace VelbeNia
                         Globals.Ribbons.MainRibbon.EntryPoint.SetEBRibbonData(EntryID, recState, startTime, false, IsAutoReturn, Status, ReturnStatus, IsPreregGuests);
                     }
 
-                    if (isLoaded && isClosing == false)
+                    if (isLoaded && isClosing == false && currentItem != null)
                     {
                         currentItem.BillingInformation = currentItem.BillingInformation;
                     }
@@ -306,6 +306,7 @@ namespace VelbeNia
                     if (statusList != null)
                     {
                         chkSync.Checked = IsSync;
+                        chkPreRegGuests.Checked = grpEIOBoard.DialogLauncher.Visible = IsPreregGuests;
 
                         Fill(Factory, ddStatus, statusList, RadioRibbonCollectionStatus, false);
                         foreach (var rd in ddStatus.Items)
@@ -405,7 +406,7 @@ namespace VelbeNia
                 }
 
                 Globals.Ribbons.MainRibbon.EntryPoint.GetStatus(out statusList);
-                Globals.Ribbons.MainRibbon.EntryPoint.GetEBRibbonData(entryId, recState, startTime, out IsSync, out IsAutoReturn, out Status, out ReturnStatus, out bool preregGuest);
+                Globals.Ribbons.MainRibbon.EntryPoint.GetEBRibbonData(entryId, recState, startTime, out IsSync, out IsAutoReturn, out Status, out ReturnStatus, out IsPreregGuests);
             }
         }
 
@@ -603,6 +604,7 @@ namespace VelbeNia
             catch (Exception ex)
             {
                 Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
+                calEvent = null;
             }
             return calEvent;
         }
@@ -616,11 +618,18 @@ namespace VelbeNia
             }
         }
 
-        private void CallSubmitAsync()
+        private async void CallSubmitAsync()
         {
             OpenAttendeesTaskPane();
             SubscribeWebViewEvent(true);
-            SaveAppointmentAsync().ConfigureAwait(true);
+            try
+            {
+                await SaveAppointmentAsync();
+            }
+            catch (Exception ex)
+            {
+                AdvMessageBox.Show(ex, "Batch Preregistration", AdvMessageBoxIcon.Warning);
+            }
         }
 
         private AngularSubmitAction CanCallSubmitAsync()
@@ -741,6 +750,7 @@ namespace VelbeNia
             catch (Exception ex)
             {
                 Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
+                AdvMessageBox.Show(ex, "Batch Preregistration", AdvMessageBoxIcon.Warning);
             }
         }
 
@@ -754,7 +764,10 @@ namespace VelbeNia
                     OpenAttendeesTaskPane();
                 }
             }
-            catch (Exception) { /* do nothing */ }
+            catch (Exception ex)
+            {
+                AdvMessageBox.Show(ex, "Workplace Error");
+            }
         }
 
         private void chkPreRegGuests_Click(object sender, RibbonControlEventArgs e)
@@ -766,10 +779,11 @@ namespace VelbeNia
 
         private void WebView_WebMessageReceived(object sender, CoreWebView2WebMessageReceivedEventArgs e)
         {
-            var successMessageDisplayed = true;
+            var successMessageDisplayed = false;
             dynamic dynamicObject = JsonConvert.DeserializeObject(e.WebMessageAsJson);
-            if (dynamicObject.type?.Value?.Equals("submit"))
+            if (dynamicObject.type?.Value?.Equals("submit") == true)
             {
+                successMessageDisplayed = true;
                 if (dynamicObject.success?.Value == true)
                 {
                     successMessageDisplayed = false;

@@ -124,11 +124,13 @@ namespace VelbeNia
         {
             get
             {
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"Software\Sytaria\Eioboard Outlook Addin");
-                if (regKey != null && regKey.GetValue("TARGETDIR") != null)
-                    return @"HKEY_LOCAL_MACHINE\Software\Sytaria\Eioboard Outlook Addin";
-                else
-                    return @"HKEY_LOCAL_MACHINE\Software\Wow6432Node\Sytaria\Eioboard Outlook Addin";
+                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"Software\Sytaria\Eioboard Outlook Addin"))
+                {
+                    if (regKey != null && regKey.GetValue("TARGETDIR") != null)
+                        return @"HKEY_LOCAL_MACHINE\Software\Sytaria\Eioboard Outlook Addin";
+                    else
+                        return @"HKEY_LOCAL_MACHINE\Software\Wow6432Node\Sytaria\Eioboard Outlook Addin";
+                }
             }
         }
 
@@ -237,6 +239,8 @@ namespace VelbeNia
                 }
                 catch (Exception ex)
                 {
+                    if (Monitor.IsEntered(boardPaneSyncObject))
+                        Monitor.Exit(boardPaneSyncObject);
                     Trace.WriteLine(@"[Unhandled Exception]: " + AdvMessageBoxExt.PrintExceptionRec(ex));
                     return false;
                 }
@@ -253,7 +257,8 @@ namespace VelbeNia
                     ((PaneForm)BoardPane).Visible = value;
                 else
                 {
-                    Monitor.Exit(boardPaneSyncObject);
+                    if (Monitor.IsEntered(boardPaneSyncObject))
+                        Monitor.Exit(boardPaneSyncObject);
                     throw new PException("Invalid Board type.");
                 }
             }

@@ -86,12 +86,13 @@ namespace VelbeNia
 
         private void items_ItemRemoved(ArrayListEventArgs<IToolStripControl> e)
         {
-            // Any removal, whatever the item, hides the menu, takes it out of the container and
-            // disposes it.
-            if (items != null && dropDownControl != null) {
+            // Removing the last item hides the menu, takes it out of the container and disposes
+            // it; the field is cleared so that later property writes skip the disposed menu.
+            if (items != null && items.Count == 0 && dropDownControl != null) {
                 dropDownControl.Visible = false;
                 container.Remove(dropDownControl);
                 dropDownControl.Dispose();
+                dropDownControl = null;
             }
         }
 
@@ -320,14 +321,16 @@ namespace VelbeNia
             add
             {
                 // The ribbon's Click is routed through control_Click, which converts its arguments
-                // before calling the stored handlers.
-                control.Click += control_Click;
+                // before calling the stored handlers; it is attached once, for the first handler.
+                if (this.click == null)
+                    control.Click += control_Click;
                 this.click += value;
             }
             remove
             {
-                control.Click -= control_Click;
                 this.click -= value;
+                if (this.click == null)
+                    control.Click -= control_Click;
             }
         }
 

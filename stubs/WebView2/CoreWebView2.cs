@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading;
 using System.Threading.Tasks;
 using WebView2Control = Microsoft.Web.WebView2.WinForms.WebView2;
 
@@ -70,9 +71,14 @@ namespace Microsoft.Web.WebView2.Core
         {
         }
 
+        /// <summary>
+        /// Completes on the calling thread's message loop after the call returns, as the runtime does.
+        /// </summary>
         public static Task<CoreWebView2Environment> CreateAsync(string browserExecutableFolder = null, string userDataFolder = null, CoreWebView2EnvironmentOptions options = null)
         {
-            return Task.FromResult(new CoreWebView2Environment());
+            TaskCompletionSource<CoreWebView2Environment> done = new TaskCompletionSource<CoreWebView2Environment>();
+            SynchronizationContext.Current.Post(s => done.SetResult(new CoreWebView2Environment()), null);
+            return done.Task;
         }
 
         /// <summary>

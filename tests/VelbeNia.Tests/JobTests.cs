@@ -161,7 +161,7 @@ namespace VelbeNia.Tests
             // The page gets the helper scripts and the API key cookie; the login then ends in
             // GetAttendees' Marshal.ReleaseComObject, which Mono refuses for the stand-in's items,
             // so the first navigation's event is raised here.
-            Func<string, bool> page = call => f.Ui(() => wrapper.AttendeesUC.WebView.CoreWebView2.Scripts.Any(s => s.StartsWith(call)));
+            Func<string, bool> page = call => f.Ui(() => wrapper.AttendeesUC.WebView.CoreWebView2?.Scripts.Any(s => s.StartsWith(call)) == true);
             Assert.True(WaitFor(() => page("document.cookie='apiPublicKey=")));
             f.Ui(() => Call(wrapper, "AttendeesUC_WebviewNavigated"));
             Assert.Contains("Attendees | visible=True | dock=msoCTPDockPositionRight | 300x500 | inspector", f.Send("panes"));
@@ -172,8 +172,13 @@ namespace VelbeNia.Tests
             Assert.True(WaitFor(() => page("window.angularSubmit({\"calendarEventId\":")));
             Assert.Equal("dave@example.com", Sql("SELECT optionalattendees FROM calendarevents WHERE globalappointmentid = ?", globalID));
 
+            // Only a failed submit is a failure: a cancel, or a message without a type, shows nothing.
+            int dialogs = f.Dialogs.Count;
+            f.Send("message {\"type\":\"cancel\"}");
+            f.Send("message {}");
             f.Send("message {\"type\":\"submit\",\"success\":false}");
-            Assert.True(WaitFor(() => f.Dialogs.Contains("Batch Preregistration")), string.Join(",", f.Dialogs));
+            Assert.True(WaitFor(() => f.Dialogs.Skip(dialogs).Contains("Batch Preregistration")), string.Join(",", f.Dialogs));
+            Assert.Equal(new[] { "Batch Preregistration" }, f.Dialogs.Skip(dialogs));
             Assert.Same(inspector, ActiveInspector);
             Assert.Equal("ok", f.Send("message {\"type\":\"submit\",\"success\":true}"));
             Assert.True(WaitFor(() => ActiveInspector == null));
@@ -181,6 +186,7 @@ namespace VelbeNia.Tests
 
             f.Send("open Guests");
             EBRibbon reopened = OpenRibbon();
+            Assert.True((bool)Call(reopened, "IsPreregGuests"));
             BDCalendarEvents deleted = (BDCalendarEvents)f.Ui(() => Call(reopened, "GetEventInfo", true));
             DABoard.CurrentObject.SaveCalendarEvents(deleted);
             Assert.Equal(1, Convert.ToInt32(Sql("SELECT count(*) FROM calendarevents WHERE globalappointmentid = ? AND NOT currentvalue", globalID)));

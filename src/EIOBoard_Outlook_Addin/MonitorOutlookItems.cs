@@ -191,8 +191,10 @@ namespace EIOBoard_Outlook_Addin
                 {
                     try
                     {
-                        items = RemoveDeletedItems();
-                        if (items == null || items.Count == 0) return;
+                        // Items_ItemAdd's threads wait while the cache is scanned by index.
+                        lock (cachedEntryID)
+                            items = RemoveDeletedItems();
+                        if (items == null || items.Count == 0) continue;
                         if (ItemsRemoved != null) ItemsRemoved(this, EventArgs<ArrayList<string>>.Create(items));
                     }
                     catch (Exception ex)
@@ -201,13 +203,19 @@ namespace EIOBoard_Outlook_Addin
                     }
                     finally
                     {
-                        if (isWaiting2RemoveAgain)
+                        // Decided under the lock that Items_ItemRemove takes, so a request that
+                        // comes meanwhile either gets another pass or starts a new thread.
+                        lock (syncRoot)
                         {
-                            isWaiting2RemoveAgain = false;
-                        }
-                        else
-                        {
-                            isContinue = false;
+                            if (isWaiting2RemoveAgain)
+                            {
+                                isWaiting2RemoveAgain = false;
+                            }
+                            else
+                            {
+                                isContinue = false;
+                                isRemoving = false;
+                            }
                         }
                     }
                 } while (isContinue);
@@ -215,10 +223,6 @@ namespace EIOBoard_Outlook_Addin
             catch (Exception ex)
             {
                 Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
-            }
-            finally
-            {
-                isRemoving = false;
             }
         }
 
@@ -276,7 +280,8 @@ namespace EIOBoard_Outlook_Addin
                 {
                     TOutlookItem item = (TOutlookItem)Item;
                     string entryID = GetEntryID(item);
-                    cachedEntryID.BinaryAdd(entryID);
+                    lock (cachedEntryID)
+                        cachedEntryID.BinaryAdd(entryID);
                     if (ItemAdded != null) ItemAdded(this, EventArgs<TOutlookItem>.Create(item));
                 }
             }
@@ -342,7 +347,7 @@ namespace EIOBoard_Outlook_Addin
                     Marshal.FinalReleaseComObject(outlookItem);
                     outlookItem = null;
                 }
-                catch
+                catch (COMException comEx) when (comEx.ErrorCode == -2147221233) // the item is no longer found
                 {
                     try
                     {
@@ -353,6 +358,11 @@ namespace EIOBoard_Outlook_Addin
                     {
                         Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
                     }
+                }
+                catch (Exception ex)
+                {
+                    // Any other failure leaves the item cached for the next check.
+                    Trace.WriteLine(AdvMessageBox.PrintExceptionRec(ex));
                 }
             }
             items.Sort();

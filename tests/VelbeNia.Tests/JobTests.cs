@@ -122,9 +122,20 @@ namespace VelbeNia.Tests
         [Fact]
         public void Job5_DeletingTheAppointmentRemovesItsFutureStatus()
         {
+            Func<string, int> rows = id => Convert.ToInt32(Sql("SELECT count(*) FROM futurestatuses WHERE contactsys = ? AND externalid = ?", f.ContactSys, id));
+            f.Send("new Gym|" + day + " 18:00|" + day + " 19:00||");
+            OpenRibbon();
+            f.Send("click Set My Status");
+            f.Send("save");
+            string gym = CurrentItem.EntryID;
+            f.Send("close");
+            Assert.True(WaitFor(() => rows(gym) == 1));
             Assert.Equal("ok", f.Send("open Dentist"));
+            string dentist = CurrentItem.EntryID;
             f.Send("delete");
-            Assert.True(WaitFor(() => Convert.ToInt32(Sql("SELECT count(*) FROM futurestatuses WHERE contactsys = ?", f.ContactSys)) == 0));
+            Assert.True(WaitFor(() => rows(dentist) == 0));
+            // The other appointment, still in the calendar, keeps its future status.
+            Assert.False(WaitFor(() => rows(gym) == 0, 2000));
         }
 
         [Fact]

@@ -372,7 +372,7 @@ namespace EIOBoard_Outlook_Addin
 
         protected bool IsDeleted(TOutlookItem item)
         {
-            if (item == null) throw new NullReferenceException("Invalid item value."); ;
+            if (item == null) throw new NullReferenceException("Invalid item value.");
             if (item is AppointmentItem) return ((Outlook.MAPIFolder)((AppointmentItem)item).Parent).EntryID == delEntryID;
             if (item is TaskItem) return ((Outlook.MAPIFolder)((TaskItem)item).Parent).EntryID == delEntryID;
             if (item is MailItem) return ((Outlook.MAPIFolder)((MailItem)item).Parent).EntryID == delEntryID;
@@ -383,7 +383,7 @@ namespace EIOBoard_Outlook_Addin
 
         protected string GetEntryID(TOutlookItem item)
         {
-            if (item == null) throw new NullReferenceException("Invalid item value."); ;
+            if (item == null) throw new NullReferenceException("Invalid item value.");
             if (item is AppointmentItem) return ((AppointmentItem)item).EntryID;
             if (item is TaskItem) return ((TaskItem)item).EntryID;
             if (item is MailItem) return ((MailItem)item).EntryID;

@@ -113,12 +113,7 @@ namespace VelbeNia
             {
                 if (attendeesTaskPane == null)
                 {
-                    Microsoft.Office.Tools.CustomTaskPane pane = null;
-                    if (InspectorWrapper != null)
-                    {
-                        pane = InspectorWrapper.CustomTaskPane;
-                    }
-                    attendeesTaskPane = pane;
+                    attendeesTaskPane = InspectorWrapper?.CustomTaskPane;
                 }
                 return attendeesTaskPane;
             }

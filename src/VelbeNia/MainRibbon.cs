@@ -845,8 +845,7 @@ namespace VelbeNia
             ArrayList<FutureStatusItem> list;
             int presetIndex = 0;
 
-            start = appStart;
-            start = start.Date;
+            start = appStart.Date;
             if (app != null && app.IsRecurring == false)
                 end = start.AddDays(1);
             else
@@ -1009,7 +1008,7 @@ namespace VelbeNia
         {
             try
             {
-                this.validOutlookInstance = true; ;
+                this.validOutlookInstance = true;
                 outlookInstanceCount++;
                 Init();
 

@@ -555,7 +555,7 @@ namespace VelbeNia
                     else
                     {
                         NameSpace ns = null;
-                        MAPIFolder df = null;
+                        MAPIFolder calendar = null;
                         calEvent.CurrentValue = true;
                         calEvent.Duration = currentItem.Duration;
                         calEvent.AllDayEvent = currentItem.AllDayEvent;
@@ -585,11 +585,11 @@ namespace VelbeNia
                             ns = currentItem.Session;
                             if(currentItem.Parent != null)
                             {
-                                df = ns.GetFolderFromID(currentItem.Parent.EntryID.ToString());
-                                if(df != null)
+                                calendar = ns.GetFolderFromID(currentItem.Parent.EntryID.ToString());
+                                if(calendar != null)
                                 {
-                                    calEvent.CalendarID = df.EntryID;
-                                    calEvent.CalendarName = df.Name;
+                                    calEvent.CalendarID = calendar.EntryID;
+                                    calEvent.CalendarName = calendar.Name;
                                 }
                             }
                         }
@@ -900,19 +900,19 @@ namespace VelbeNia
         {
             if(currentItem != null)
             {
-                bool flag = false;
+                bool attendeesChanged = false;
                 switch(name)
                 {
                     case "RequiredAttendees":
-                        flag = true;
+                        attendeesChanged = true;
                         requiredAttendeesList = ThisAddIn.GetAttendees(currentItem, OlMailRecipientType.olTo);
                         break;
                     case "OptionalAttendees":
-                        flag = true;
+                        attendeesChanged = true;
                         optionalAttendeesList = ThisAddIn.GetAttendees(currentItem, OlMailRecipientType.olCC);
                         break;
                 }
-                if(flag)
+                if(attendeesChanged)
                 {
                     attendeesList = ThisAddIn.CombineAllAttendees(requiredAttendeesList, optionalAttendeesList);
                 }
